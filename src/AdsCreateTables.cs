@@ -226,9 +226,7 @@ namespace HL7.DataLayer.AdvantageDL
             string fileName = "";
             FileInfo fInfo = null;
 
-            // The Data Source is not quoted here, unlike CreateHL7Tables, so a server path
-            // containing spaces or semicolons would split the connection string.
-            string ConnectionString = String.Format("Data Source = {0}; User ID = \"{1}\"; Password = \"{2}\"; TableType = ADT; ServerType = {3}", aServer, aUsername, aPassword, aServerType);
+            string ConnectionString = String.Format("Data Source = \"{0}\"; User ID = \"{1}\"; Password = \"{2}\"; TableType = ADT; ServerType = {3}", aServer, aUsername, aPassword, aServerType);
             AdsConnection connection = new AdsConnection(ConnectionString);
             try
             {

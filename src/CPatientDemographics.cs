@@ -626,10 +626,6 @@ namespace HL7.DataLayer.AdvantageDL
                     irow.Insured_Birth_Date = DateTime.MinValue;
                     irow.Insured_Address_1 = "";
                     irow.Insured_Address_2 = "";
-                    // Clears the Policy_Number that GetPatient set before this call, so inserted
-                    // insurance rows never carry a policy number; the policy value is still in
-                    // PlanID.
-                    irow.Policy_Number = "";
 
                 }
                 else
