@@ -24,22 +24,17 @@ namespace CrossProduct.Common.DataSets
 
         public class PatientTblDataTable : TypedTable<PatientTblRow>
         {
-            public PatientTblDataTable() : base("PatientTbl") { }
+            public PatientTblDataTable() : base("PatientTbl", builder => new PatientTblRow(builder)) { }
 
             public PatientTblRow NewPatientTblRow()
             {
                 return (PatientTblRow)NewRow();
             }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new PatientTblRow(builder);
-            }
         }
 
         public class ProviderTblDataTable : TypedTable<ProviderTblRow>
         {
-            public ProviderTblDataTable() : base("ProviderTbl") { }
+            public ProviderTblDataTable() : base("ProviderTbl", builder => new ProviderTblRow(builder)) { }
 
             public ProviderTblRow NewProviderTblRow()
             {
@@ -50,16 +45,11 @@ namespace CrossProduct.Common.DataSets
             {
                 Rows.Add(row);
             }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new ProviderTblRow(builder);
-            }
         }
 
         public class InsuranceTblDataTable : TypedTable<InsuranceTblRow>
         {
-            public InsuranceTblDataTable() : base("InsuranceTbl") { }
+            public InsuranceTblDataTable() : base("InsuranceTbl", builder => new InsuranceTblRow(builder)) { }
 
             public InsuranceTblRow NewInsuranceTblRow()
             {
@@ -70,25 +60,15 @@ namespace CrossProduct.Common.DataSets
             {
                 Rows.Add(row);
             }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new InsuranceTblRow(builder);
-            }
         }
 
         public class GuarantorTblDataTable : TypedTable<GuarantorTblRow>
         {
-            public GuarantorTblDataTable() : base("GuarantorTbl") { }
+            public GuarantorTblDataTable() : base("GuarantorTbl", builder => new GuarantorTblRow(builder)) { }
 
             public GuarantorTblRow NewGuarantorTblRow()
             {
                 return (GuarantorTblRow)NewRow();
-            }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new GuarantorTblRow(builder);
             }
         }
 

@@ -19,31 +19,21 @@ namespace CrossProduct.Common.DataSets
 
         public class HL7SmackSettingsDataTable : TypedTable<HL7SmackSettingsRow>
         {
-            public HL7SmackSettingsDataTable() : base("HL7SmackSettings") { }
+            public HL7SmackSettingsDataTable() : base("HL7SmackSettings", builder => new HL7SmackSettingsRow(builder)) { }
 
             public HL7SmackSettingsRow AddHL7SmackSettingsRow(string library, int maxLength)
             {
                 return (HL7SmackSettingsRow)Rows.Add(library, maxLength);
             }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new HL7SmackSettingsRow(builder);
-            }
         }
 
         public class HL7SmackDataTable : TypedTable<HL7SmackRow>
         {
-            public HL7SmackDataTable() : base("HL7Smack") { }
+            public HL7SmackDataTable() : base("HL7Smack", builder => new HL7SmackRow(builder)) { }
 
             public HL7SmackRow AddHL7SmackRow(string library, string product, string value, string smackValue)
             {
                 return (HL7SmackRow)Rows.Add(library, product, value, smackValue);
-            }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
-            {
-                return new HL7SmackRow(builder);
             }
         }
 

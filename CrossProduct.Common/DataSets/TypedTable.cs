@@ -28,8 +28,11 @@ namespace CrossProduct.Common.DataSets
     /// </summary>
     public abstract class TypedTable<TRow> : DataTable where TRow : TypedRow
     {
-        protected TypedTable(string name) : base(name)
+        private readonly Func<DataRowBuilder, TRow> newRow;
+
+        protected TypedTable(string name, Func<DataRowBuilder, TRow> newRow) : base(name)
         {
+            this.newRow = newRow;
             foreach (PropertyInfo column in typeof(TRow).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 Columns.Add(column.Name, column.PropertyType);
@@ -39,6 +42,11 @@ namespace CrossProduct.Common.DataSets
         protected override Type GetRowType()
         {
             return typeof(TRow);
+        }
+
+        protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
+        {
+            return newRow(builder);
         }
     }
 }
