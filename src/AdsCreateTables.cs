@@ -62,7 +62,7 @@ namespace HL7.DataLayer.AdvantageDL
                 if (ApplicationSettings.appSettings().LogEvents)
                 {
                     CrossProductLogging.WriteEventLogFile("creating practice tables in advantage database.");
-                    CrossProductLogging.WriteEventLogFile("ConnectionString: " + connection.ConnectionString);
+                    CrossProductLogging.WriteEventLogFile("ConnectionString: " + connection.ConnectionString.Replace("Password = \"" + aPassword + "\"", "Password = \"*****\""));
                 }
                 string fileName = "";
                 FileInfo fInfo = null;
@@ -336,8 +336,9 @@ namespace HL7.DataLayer.AdvantageDL
                     NEWVERSION = true;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                CrossProductLogging.WriteErrorLogFile("Error reading HL7Version. " + e.Message + e.StackTrace);
             }
             finally
             {
@@ -373,8 +374,9 @@ namespace HL7.DataLayer.AdvantageDL
                 command2.Connection.Open();
                 command2.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                CrossProductLogging.WriteErrorLogFile("Error writing HL7Version. " + e.Message + e.StackTrace);
             }
             finally
             {

@@ -51,6 +51,26 @@ namespace HL7.DataLayer.AdvantageDL.Tests
         }
 
         [Fact]
+        public void CreateHL7TablesLogsItsEventsWithoutThePassword()
+        {
+            CLoginInfo login = Login();
+            login.Pass = "s3cret";
+            File.Delete(Resource.HL7EventLog);
+            ApplicationSettings.appSettings().LogEvents = true;
+            try
+            {
+                new AdsCreateTables().CreateHL7Tables(login);
+            }
+            finally
+            {
+                ApplicationSettings.appSettings().LogEvents = false;
+            }
+            string log = File.ReadAllText(Resource.HL7EventLog);
+            Assert.Contains(login.Server, log);
+            Assert.DoesNotContain("s3cret", log);
+        }
+
+        [Fact]
         public void CreateHL7TablesInAMissingFolderThrows()
         {
             CLoginInfo login = Login();
