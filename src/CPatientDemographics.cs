@@ -81,8 +81,8 @@ namespace HL7.DataLayer.AdvantageDL
             if (bOn)
             {
                 PatientdsCache = new CrossProduct.Common.DataSets.Patient();
-                // The default case option is read once when caching starts and reused for every
-                // uncached case lookup until caching is turned off.
+                // The default case option is read once when caching starts; it picks the cached
+                // cases and every uncached case lookup until caching is turned off.
                 DefaultCaseCache = GetDefaultCaseOption();
                 // Constraints are relaxed so rows from all patients can be bulk-loaded into one
                 // dataset.
@@ -108,6 +108,9 @@ namespace HL7.DataLayer.AdvantageDL
                 }
                 catch (Exception e)
                 {
+                    // The patient cache is now empty, so lookups go back to the database.
+                    m_CachedPatientData = false;
+                    throw new HL7DBException("CachePatientData", e);
                 }
                 finally
                 {
@@ -134,10 +137,15 @@ namespace HL7.DataLayer.AdvantageDL
                         CPatientCase pCase = new CPatientCase();
                         pCase.ChartNumber = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 0);
 
-                        // Only the first case read for each chart number is cached; later cases
-                        // for the same patient are skipped, so the cached path ignores the
-                        // practice's default case option and any CaseID passed to GetPatient.
-                        if (CaseCache.ContainsKey(pCase.ChartNumber) == false)
+                        // One case is cached for each chart number: the one that the practice's
+                        // default case option picks, as GetPatientCase does for an uncached lookup.
+                        CPatientCase kept = (CPatientCase)CaseCache[pCase.ChartNumber];
+                        DateTime rowDate = OutputDR.IsDBNull(18) ? DateTime.MinValue : OutputDR.GetDateTime(18);
+                        int rowCase = OutputDR.GetInt32(1);
+                        if (kept == null
+                            || (DefaultCaseCache == (int)DefaultCaseOption.LatestCaseModified && rowDate > kept.DateModified)
+                            || (DefaultCaseCache == (int)DefaultCaseOption.NewestCase && rowCase > kept.CaseNumber)
+                            || (DefaultCaseCache == (int)DefaultCaseOption.OldestCase && rowCase <= kept.CaseNumber))
                         {
                             if (!OutputDR.IsDBNull(18))
                             {
@@ -188,7 +196,7 @@ namespace HL7.DataLayer.AdvantageDL
                             {
                                 pCase.ReferringProvider = "";
                             }
-                            CaseCache.Add(pCase.ChartNumber, pCase);
+                            CaseCache[pCase.ChartNumber] = pCase;
                         }
                     }
                 }
@@ -794,11 +802,11 @@ namespace HL7.DataLayer.AdvantageDL
                                     CPatientCase pCase)
         {
 
-            if (m_CachedPatientData)
+            if (m_CachedPatientData && CaseID == -1)
             {
-                // The cache is keyed by chart number only, so a cached case is returned even when
-                // the caller asked for a specific CaseID. The copy leaves the insured names and
-                // relationships unset, because the caching query never reads them.
+                // The cache holds each chart's default case only, so a specific CaseID is read
+                // from the database. The copy leaves the insured names and relationships unset,
+                // because the caching pass does not copy them.
                 CPatientCase lCase = (CPatientCase)CaseCache[ID];
                 if (lCase != null)
                 {
@@ -1067,12 +1075,10 @@ namespace HL7.DataLayer.AdvantageDL
             finally
             {
 
-                // The command is closed and disposed only when the connection is still open.
-                if (cmd2.Connection.State == ConnectionState.Open)
-                {
-                    cmd2.Connection.Close();
-                    cmd2.Dispose();
-                }
+                if (OutputRD2 != null) OutputRD2.Close();
+                cmd2.Connection.Close();
+                cmd2.Connection.Dispose();
+                cmd2.Dispose();
                 cmd2 = null;
                 OutputRD2 = null;
             }

@@ -65,7 +65,7 @@ namespace HL7.DataLayer.AdvantageDL.Tests
         }
 
         [Fact]
-        public void CachedPatientDataGivesTheSamePatientAndTheFirstCase()
+        public void CachedPatientDataGivesTheSamePatientAndTheDefaultOrNamedCase()
         {
             Patient.PatientTblRow read = GetPatient("DOEJO000", -1, new Patient());
             pdem.CachePatientData(true);
@@ -73,16 +73,33 @@ namespace HL7.DataLayer.AdvantageDL.Tests
             {
                 Patient ds = new Patient();
                 Patient.PatientTblRow cached = GetPatient("DOEJO000", -1, ds);
-                Assert.Equal(1, cached.CaseID);
-                Assert.Equal(new[] { read.Last_Name, read.First_Name, read.Address_1, read.Zip_Code, read.Home_Phone, read.Work_Phone, read.Cell_Phone },
-                    new[] { cached.Last_Name, cached.First_Name, cached.Address_1, cached.Zip_Code, cached.Home_Phone, cached.Work_Phone, cached.Cell_Phone });
+                Assert.Equal(2, cached.CaseID);
+                Assert.Equal(new[] { read.Last_Name, read.First_Name, read.Address_1, read.Zip_Code, read.Home_Phone, read.Work_Phone, read.Cell_Phone, read.Attending_Provider },
+                    new[] { cached.Last_Name, cached.First_Name, cached.Address_1, cached.Zip_Code, cached.Home_Phone, cached.Work_Phone, cached.Cell_Phone, cached.Attending_Provider });
+                Assert.Equal("SMITHJ", GetPatient("DOEJO000", 1, ds).Attending_Provider);
                 Assert.Equal("Roe", ((Patient.GuarantorTblRow)ds.GuarantorTbl.Rows[0]).Last_Name);
             }
             finally
             {
                 pdem.CachePatientData(false);
             }
-            Assert.Equal(2, GetPatient("DOEJO000", -1, new Patient()).CaseID);
+            Practice.Run(connection, "UPDATE MWOPT SET [Case Default] = 2");
+            pdem.CachePatientData(true);
+            try
+            {
+                Assert.Equal(1, GetPatient("DOEJO000", -1, new Patient()).CaseID);
+            }
+            finally
+            {
+                pdem.CachePatientData(false);
+            }
+        }
+
+        [Fact]
+        public void CachePatientDataThrowsWhenThePatientsCannotBeRead()
+        {
+            Practice.Run(connection, "DROP TABLE MWPAT");
+            Assert.Throws<HL7DBException>(() => pdem.CachePatientData(true));
         }
 
         [Fact]

@@ -27,6 +27,8 @@ namespace Advantage.Data.Provider
 
         public void Close() => Sqlite.Close();
 
+        public void Dispose() => Sqlite.Dispose();
+
         public string[] GetTableNames()
         {
             List<string> names = new List<string>();
