@@ -24,9 +24,7 @@ namespace HL7.DataLayer.AdvantageDL
             string aUsername = Info.User;
             string aPassword = Info.Pass;
             string aServer = Info.Server;
-            string aCatalog = Info.Catalog;
             string aServerType = Info.ServerType;
-            AdsCommand command = new AdsCommand();
 
             bool createMessageTable = true, createMessageDataTable = true;
 
@@ -178,15 +176,15 @@ namespace HL7.DataLayer.AdvantageDL
         private void RunScripts(string[] script, AdsConnection tempConnection)
         {
             AdsCommand command = new AdsCommand();
-            foreach (string c1 in script)
+            foreach (string statement in script)
             {
                 // Empty entries are skipped, so a resource that loads as an empty string runs
                 // nothing.
-                if (c1 != "")
+                if (statement != "")
                 {
                     try
                     {
-                        command.CommandText = c1;
+                        command.CommandText = statement;
                         command.Connection = tempConnection;
                         // Each statement opens and closes the shared connection itself, so callers
                         // may pass a closed connection; on an AdsException the statement text is
@@ -217,9 +215,7 @@ namespace HL7.DataLayer.AdvantageDL
             string aUsername = Info.User;
             string aPassword = Info.Pass;
             string aServer = Info.Server;
-            string aCatalog = Info.Catalog;
             string aServerType = Info.ServerType;
-            AdsCommand command = new AdsCommand();
 
             bool createActivityTable = true, createVersionTable = true;
 
@@ -301,8 +297,7 @@ namespace HL7.DataLayer.AdvantageDL
         /// </summary>
         private void SetVersion(AdsConnection tempConnection)
         {
-            int eMajorVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major;
-            string eMajorCP = eMajorVersion.ToString();
+            string eMajorCP = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major.ToString();
             string eMinorCP = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor.ToString();
 
             string sql;
