@@ -361,7 +361,7 @@ namespace HL7.DataLayer.AdvantageDL
                     GetGuarantorRow(prow, grow, pCase.Guarantor);
                     Patientds.GuarantorTbl.Rows.Add(grow);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     CrossProductLogging.WriteErrorLogFile("Warning. Guarantor not found: " + pCase.Guarantor, true);
                 }
@@ -378,28 +378,28 @@ namespace HL7.DataLayer.AdvantageDL
                     // drow.ProviderID is overwritten afterwards; the patient row and the provider
                     // row both end up with the mapped code.
                     Patientds.ProviderTbl.AddProviderTblRow(drow);
-                    string unSmackedDrow = drow.ProviderID;
+                    string providerId = drow.ProviderID;
                     if (Parent.ConnectionType == eTargetSystem.COTIVITI)
                     {
                         if (Parent.EnableMapping != null && Parent.EnableMapping.Value == true)
                         {
-                            var prevProviderId = unSmackedDrow;
+                            var prevProviderId = providerId;
                             var pSettings = Parent.GetSmackSettings(eLibraries.ProviderLib);
                             var pSmacker = Parent.GetSmackValue(eLibraries.ProviderLib, EProducts.Advantage);
 
-                            // SmackLibrary rewrites unSmackedDrow in place; on success the
+                            // SmackLibrary rewrites providerId in place; on success the
                             // original code is stored against the mapped one and the mapping table
                             // is re-read so later lookups see the new entry.
-                            if (Smacker.SmackLibrary(ref unSmackedDrow, ref pSmacker, pSettings, EProducts.Advantage, false, false))
+                            if (Smacker.SmackLibrary(ref providerId, ref pSmacker, pSettings, EProducts.Advantage, false, false))
                             {
-                                Parent.SetSmackValue(prevProviderId, unSmackedDrow, eLibraries.ProviderLib);
+                                Parent.SetSmackValue(prevProviderId, providerId, eLibraries.ProviderLib);
                                 pSmacker = Parent.GetSmackValue(eLibraries.ProviderLib, EProducts.Advantage);
                             }
                         }
                     }
-                    drow.ProviderID = unSmackedDrow;
+                    drow.ProviderID = providerId;
 
-                    prow.Attending_Provider = unSmackedDrow;
+                    prow.Attending_Provider = providerId;
                 }
                 else
                 {
@@ -658,32 +658,32 @@ namespace HL7.DataLayer.AdvantageDL
         /// <summary>
         /// Fills the provider row from the physician table
         /// </summary>
-        /// <param name="r1"></param>
-        private bool GetPrimaryProviderRow(dpd.Patient.ProviderTblRow r1)
+        /// <param name="drow"></param>
+        private bool GetPrimaryProviderRow(dpd.Patient.ProviderTblRow drow)
         {
-            return GetProviderRow(r1, "[MWPHY]");
+            return GetProviderRow(drow, "[MWPHY]");
         }
 
         /// <summary>
         /// Fills the provider row from the referring provider table
         /// </summary>
-        /// <param name="r1"></param>
-        private bool GetReferringProviderRow(dpd.Patient.ProviderTblRow r1)
+        /// <param name="drow"></param>
+        private bool GetReferringProviderRow(dpd.Patient.ProviderTblRow drow)
         {
 
-            return GetProviderRow(r1, "[MWRPH]");
+            return GetProviderRow(drow, "[MWRPH]");
         }
 
         /// <summary>
         /// Fills the provider row from the given provider table
         /// </summary>
-        /// <param name="r1"></param>
+        /// <param name="drow"></param>
         /// <param name="TableName"></param>
         /// <returns></returns>
-        private bool GetProviderRow(dpd.Patient.ProviderTblRow r1, string TableName)
+        private bool GetProviderRow(dpd.Patient.ProviderTblRow drow, string TableName)
         {
             AdsDataReader OutputDR = null;
-            string key = r1.ProviderID;
+            string key = drow.ProviderID;
             // Codes that are not alphanumeric are rejected before any query; the caller treats
             // this like a provider that was not found.
             if (Utils.IsAlphaNumberic(key) == false)
@@ -706,21 +706,21 @@ namespace HL7.DataLayer.AdvantageDL
 
                 if (OutputDR.Read())
                 {
-                    r1.First_Name = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 1);
-                    r1.Last_Name = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 0);
-                    r1.Middle_Initial = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 2);
-                    r1.Credentials = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 3);
-                    r1.Address1 = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 4);
-                    r1.Address2 = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 5);
-                    r1.City = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 6);
-                    r1.State = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 7);
-                    r1.Zip = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 8);
+                    drow.First_Name = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 1);
+                    drow.Last_Name = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 0);
+                    drow.Middle_Initial = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 2);
+                    drow.Credentials = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 3);
+                    drow.Address1 = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 4);
+                    drow.Address2 = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 5);
+                    drow.City = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 6);
+                    drow.State = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 7);
+                    drow.Zip = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 8);
 
-                    r1.HomePhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 10);
-                    r1.WorkPhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 9);
-                    r1.CellPhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 12);
-                    r1.FaxNumber = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 11);
-                    r1.Email = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 13);
+                    drow.HomePhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 10);
+                    drow.WorkPhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 9);
+                    drow.CellPhone = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 12);
+                    drow.FaxNumber = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 11);
+                    drow.Email = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 13);
                 }
                 else
                 {
@@ -865,8 +865,8 @@ namespace HL7.DataLayer.AdvantageDL
                 cmd.Connection.Open();
                 OutputDR = cmd.ExecuteReader();
 
-                DateTime MaxDate = System.DateTime.MinValue;
-                int MaxCaseNum = -1;
+                DateTime RowDate = System.DateTime.MinValue;
+                int RowCaseNum = -1;
 
                 // For OldestCase the start value is Int32.MaxValue so the first row read always
                 // counts as older; for the other options the start values (DateTime.MinValue from
@@ -875,16 +875,15 @@ namespace HL7.DataLayer.AdvantageDL
                     pCase.CaseNumber = Int32.MaxValue; // set this as default greater than any of the other cases
 
                 // Every row is read, but a row's fields are copied only when it beats the current
-                // choice; MaxDate and MaxCaseNum hold the current row's values, not a running
-                // maximum. A row with a null date keeps the previous row's date.
+                // choice. A row with a null date keeps the previous row's date.
                 while (OutputDR.Read())
                 {
                     bSet = true;
                     if (!OutputDR.IsDBNull(18))
                     {
-                        MaxDate = OutputDR.GetDateTime(18);
+                        RowDate = OutputDR.GetDateTime(18);
                     }
-                    MaxCaseNum = OutputDR.GetInt32(1);
+                    RowCaseNum = OutputDR.GetInt32(1);
                     // When a specific case number is given, every returned row is copied, so the
                     // last row read wins.
                     if (CaseID == -1)
@@ -895,13 +894,13 @@ namespace HL7.DataLayer.AdvantageDL
                                 // Ties are skipped, so with equal modification dates the earliest
                                 // row read is kept. Example: dates 3/1, 5/1, 5/1 keep the second
                                 // row.
-                                if (MaxDate <= pCase.DateModified)
+                                if (RowDate <= pCase.DateModified)
                                 {
                                     continue; // not modified after start date
                                 }
                                 break;
                             case (int)DefaultCaseOption.NewestCase:
-                                if (MaxCaseNum <= pCase.CaseNumber)
+                                if (RowCaseNum <= pCase.CaseNumber)
                                 {
                                     continue; // not a newer case
                                 }
@@ -909,7 +908,7 @@ namespace HL7.DataLayer.AdvantageDL
                             case (int)DefaultCaseOption.OldestCase:
                                 // Uses ">" rather than ">=", so on equal case numbers the later
                                 // row replaces the earlier one.
-                                if (MaxCaseNum > pCase.CaseNumber)
+                                if (RowCaseNum > pCase.CaseNumber)
                                 {
                                     continue; // not an "older" (earlier) case
                                 }
@@ -958,15 +957,14 @@ namespace HL7.DataLayer.AdvantageDL
                     }
                     pCase.AssignedProvider = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 20);
                     pCase.ReferringProvider = CrossProduct.Common.Utilities.SQLUtilityFunctions.GetNullableStringAdv(OutputDR, 19);
-                    pCase.DateModified = MaxDate;
-                    pCase.CaseNumber = MaxCaseNum;
+                    pCase.DateModified = RowDate;
+                    pCase.CaseNumber = RowCaseNum;
 
                     if (!OutputDR.IsDBNull(21))
                     {
-                        string D = OutputDR.GetString(21).Trim();
                         // The insured columns hold a chart number; it is resolved to
                         // "Last^First^Middle" for HL7, and an unknown chart gives an empty name.
-                        List<string> name = GetPatientName(D);
+                        List<string> name = GetPatientName(OutputDR.GetString(21).Trim());
                         if (name == null)
                             pCase.PrimaryInsuredName = "";
                         else
@@ -975,13 +973,11 @@ namespace HL7.DataLayer.AdvantageDL
 
                     if (!OutputDR.IsDBNull(22))
                     {
-                        string Rel = OutputDR.GetString(22).Trim();
-                        pCase.PrimaryInsuredRelationship = Rel;
+                        pCase.PrimaryInsuredRelationship = OutputDR.GetString(22).Trim();
                     }
                     if (!OutputDR.IsDBNull(23))
                     {
-                        string D = OutputDR.GetString(23).Trim();
-                        List<string> name = GetPatientName(D);
+                        List<string> name = GetPatientName(OutputDR.GetString(23).Trim());
                         if (name == null)
                             pCase.SecondaryInsuredName = "";
                         else
@@ -989,13 +985,11 @@ namespace HL7.DataLayer.AdvantageDL
                     }
                     if (!OutputDR.IsDBNull(24))
                     {
-                        string Rel = OutputDR.GetString(24).Trim();
-                        pCase.SecondaryInsuredRelationship = Rel;
+                        pCase.SecondaryInsuredRelationship = OutputDR.GetString(24).Trim();
                     }
                     if (!OutputDR.IsDBNull(25))
                     {
-                        string D = OutputDR.GetString(25).Trim();
-                        List<string> name = GetPatientName(D);
+                        List<string> name = GetPatientName(OutputDR.GetString(25).Trim());
                         if (name == null)
                             pCase.TertiaryInsuredName = "";
                         else
@@ -1003,8 +997,7 @@ namespace HL7.DataLayer.AdvantageDL
                     }
                     if (!OutputDR.IsDBNull(26))
                     {
-                        string Rel = OutputDR.GetString(26).Trim();
-                        pCase.TertiaryInsuredRelationship = Rel;
+                        pCase.TertiaryInsuredRelationship = OutputDR.GetString(26).Trim();
                     }
                 }
             }
@@ -1057,11 +1050,11 @@ namespace HL7.DataLayer.AdvantageDL
                         m = OutputRD2.GetString(2).Trim();
                     }
 
-                    List<string> truct = new List<string>();
-                    truct.Add(l);
-                    truct.Add(f);
-                    truct.Add(m);
-                    return truct;
+                    List<string> name = new List<string>();
+                    name.Add(l);
+                    name.Add(f);
+                    name.Add(m);
+                    return name;
 
 
                 }
@@ -1125,8 +1118,7 @@ namespace HL7.DataLayer.AdvantageDL
                 OutputDR = cmd.ExecuteReader();
                 while (OutputDR.Read())
                 {
-                    string key = OutputDR.GetString(0);
-                    Patients.Add(key);
+                    Patients.Add(OutputDR.GetString(0));
                 }
 
             }
