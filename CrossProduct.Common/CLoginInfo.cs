@@ -8,7 +8,6 @@ namespace CrossProduct.Common
         public string User { get; set; }
         public string Pass { get; set; }
         public string Server { get; set; }
-        public string Catalog { get; set; }
         public string ServerType { get; set; }
     }
 }

@@ -20,7 +20,7 @@ namespace Example
                 Console.Error.WriteLine("usage: dotnet run --project example -- <practice database path>");
                 return 1;
             }
-            CLoginInfo login = new CLoginInfo { User = "", Pass = "", Server = args[0], Catalog = "", ServerType = "ADS_LOCAL_SERVER" };
+            CLoginInfo login = new CLoginInfo { User = "", Pass = "", Server = args[0], ServerType = "ADS_LOCAL_SERVER" };
             AdsCreateTables tables = new AdsCreateTables();
             tables.CreateSharedHL7Tables(login);
             tables.CreateHL7Tables(login);

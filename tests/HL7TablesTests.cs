@@ -12,7 +12,7 @@ namespace HL7.DataLayer.AdvantageDL.Tests
 
         CLoginInfo Login()
         {
-            return new CLoginInfo { User = "", Pass = "", Server = Path.Combine(folder, "practice.db"), Catalog = "", ServerType = "ADS_LOCAL_SERVER" };
+            return new CLoginInfo { User = "", Pass = "", Server = Path.Combine(folder, "practice.db"), ServerType = "ADS_LOCAL_SERVER" };
         }
 
         object Query(string sql)
